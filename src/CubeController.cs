@@ -27,7 +27,7 @@ public class CubeController : MonoBehaviour
     /// Returns false only for a wrong move, after firing OnWrongAnswer. It returns true otherwise,
     /// including when the cube is skipped.
     /// </summary>
-    public bool Rotate(CubeMode cubeMode, bool isDrag, int sequence)
+    public bool Rotate(CubeMode cubeMode, bool isDrag = false, int sequence = 0)
     {
         // A crossed cube is locked, and dragging never turns an On cube back to Off.
         if(cubeState == CubeState.Cross)

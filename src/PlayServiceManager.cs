@@ -1,7 +1,5 @@
-using CodeStage.AntiCheat.Storage;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
-using GooglePlayGames.BasicApi.Events;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 

@@ -99,7 +99,7 @@ public static class SoundManagerExtension
     }
 }
 
-public class ResourceManager : NormalSingleton<ResourceManager>
+public partial class ResourceManager : NormalSingleton<ResourceManager>
 {
     public static int TowerWorldId = 101;
     public static int EnableAdStageId = 2006;

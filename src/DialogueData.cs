@@ -1,0 +1,12 @@
+/// <summary>
+/// One line shown by DialogueGUI.
+/// </summary>
+public class DialogueData
+{
+    public string text;
+
+    public DialogueData(string text)
+    {
+        this.text = text;
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Base of every event sent through GameEventManager; listeners subscribe by the event's type.
+/// </summary>
+public class GameEvent
+{
+}
