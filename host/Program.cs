@@ -185,10 +185,14 @@ public static class Program
         return string.Format(CultureInfo.InvariantCulture, "({0:0.##}, {1:0.##})", p.x, p.y);
     }
 
-    /// <summary>The screen as text: scene, texts, sliders, sprites, buttons, colliders and the puzzle.</summary>
+    /// <summary>The screen as text: scene, camera, texts, sliders, sprites, buttons, colliders and the puzzle.</summary>
     static void Show()
     {
         Console.WriteLine("scene " + SceneManager.GetActiveScene().name);
+        if (Camera.main != null)
+        {
+            Console.WriteLine("camera at " + Position(Camera.main.transform.position));
+        }
         foreach (var text in Object.FindObjectsOfType<Text>().Where(t => t.text != ""))
         {
             Console.WriteLine("text " + text.name + ": " + text.text.Replace("\n", " / "));

@@ -44,8 +44,6 @@ namespace GoogleMobileAds.Api
 
     public class Reward : EventArgs
     {
-        public string Type { get; set; }
-        public double Amount { get; set; }
     }
 
     public class AdSize
@@ -126,7 +124,6 @@ namespace GoogleMobileAds.Api
     {
         private bool loaded;
 
-        public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
         public InterstitialAd(string adUnitId)
@@ -135,13 +132,7 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            MobileAds.Answer(
-                () =>
-                {
-                    loaded = true;
-                    OnAdLoaded?.Invoke(this, EventArgs.Empty);
-                },
-                e => OnAdFailedToLoad?.Invoke(this, e));
+            MobileAds.Answer(() => loaded = true, e => OnAdFailedToLoad?.Invoke(this, e));
         }
 
         public bool IsLoaded()
@@ -203,7 +194,7 @@ namespace GoogleMobileAds.Api
             }
             loaded = false;
             Debug.Log("Ad: rewarded video shown");
-            Engine.Later(() => OnAdRewarded?.Invoke(this, new Reward { Type = "coins", Amount = 1 }));
+            Engine.Later(() => OnAdRewarded?.Invoke(this, new Reward()));
         }
     }
 }

@@ -42,15 +42,6 @@ namespace DG.Tweening
 
         internal abstract void Apply(float progress);
 
-        public void Kill(bool complete = false)
-        {
-            if (complete && !this.complete && !killed)
-            {
-                Finish();
-            }
-            killed = true;
-        }
-
         public YieldInstruction WaitForCompletion()
         {
             return new TweenWait(this);

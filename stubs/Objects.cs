@@ -468,11 +468,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled
-        {
-            get { return enabledCalled; }
-        }
     }
 
     public class MonoBehaviour : Behaviour
@@ -486,14 +481,6 @@ namespace UnityEngine
                 return new Coroutine { done = true };
             }
             return Engine.StartRoutine(this, routine);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.done = true;
-            }
         }
 
         public void StopAllCoroutines()

@@ -50,19 +50,7 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.UI
 {
-    public class Graphic : MonoBehaviour
-    {
-        [SerializeField]
-        private Color m_Color = Color.white;
-
-        public Color color
-        {
-            get { return m_Color; }
-            set { m_Color = value; }
-        }
-    }
-
-    public class Text : Graphic
+    public class Text : MonoBehaviour
     {
         [SerializeField]
         private string m_Text = "";
@@ -75,7 +63,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Image : Graphic
+    public class Image : MonoBehaviour
     {
         [SerializeField]
         private Sprite m_Sprite;
