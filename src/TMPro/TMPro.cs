@@ -13,7 +13,8 @@ namespace TMPro
             // Check for valid characters and if within the desired range.
             if (ch >= '0' && ch <= '9')
             {
-                // An accepted digit moves the caret one place.
+                // An accepted digit is added to the text and moves the caret one place.
+                text += ch;
                 pos += 1;
                 return ch;
             }
