@@ -159,6 +159,7 @@ namespace UnityEngine
             activeScene = "";
             Time.time = 0f;
             Time.timeScale = 1f;
+            AudioListener.volume = 1f;
             GoogleMobileAds.Api.MobileAds.SetLoadsFail(false);
             GooglePlayGames.PlayGamesPlatform.SetRefuseSignIn(false);
             Application.isPlaying = true;
