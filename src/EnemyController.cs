@@ -27,10 +27,10 @@ public class EnemyController : BaseController
         var magicController = other.gameObject.GetComponent<MagicController>();
         if (magicController && !magicController.IsMine(gameObject))
         {
-            // Health is not clamped here, so it can go negative after a hit.
+            // Health is not clamped here, so it can go negative after a hit; 0 or below is death.
             healthPoint -= magicController.GetDamage();
             // Enemy 체력이 0이 되면 Death 애니메이션 실행
-            if (magicController.IsLastAttack() || healthPoint < 0)
+            if (magicController.IsLastAttack() || healthPoint <= 0)
             {
                 GetComponent<Animator>().SetTrigger("Death");
                 GameEventManager.Instance.TriggerEvent(new CommandGameEvent("OnDeath", 1, ""));

@@ -22,8 +22,8 @@ public class PlayerController : BaseController
         var magicController = other.gameObject.GetComponent<MagicController>();
         if (magicController && !magicController.IsMine(gameObject))
         {
-            // Health is clamped at zero so Death triggers on exactly zero and reported health
-            // never goes negative, unlike the enemy.
+            // Health is clamped at zero so reported health never goes negative, unlike the
+            // enemy's; both die at zero.
             healthPoint -= magicController.GetDamage();
             if (healthPoint < 0)
             {

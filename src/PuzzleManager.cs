@@ -689,7 +689,7 @@ public class PuzzleManager : MonoBehaviour
         foreach (GameObject g in cubeList)
         {
             Vector2 v1 = new Vector2(g.transform.position.x - 0.5f, g.transform.position.y + 0.5f);
-            Vector2 v2 = new Vector2(g.transform.position.x - 0.5f, g.transform.position.y + 0.5f);
+            Vector2 v2 = new Vector2(g.transform.position.x + 0.5f, g.transform.position.y - 0.5f);
             Rect3D subRect = new Rect3D(v1, v2);
 
             if (rect.Overlaps(subRect))
