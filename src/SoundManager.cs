@@ -24,24 +24,8 @@ public class SoundManager : NormalSingleton<SoundManager>
 
     void Awake()
     {
-        CreateSources();
-    }
-
-    /// <summary>
-    /// The sources are made on first need as well as in Awake, so a call that arrives before Awake
-    /// still has them.
-    /// </summary>
-    private void CreateSources()
-    {
-        if (bgmSource == null)
-        {
-            bgmSource = gameObject.AddComponent<AudioSource>();
-        }
-
-        if (sfxSource == null)
-        {
-            sfxSource = gameObject.AddComponent<AudioSource>();
-        }
+        bgmSource = gameObject.AddComponent<AudioSource>();
+        sfxSource = gameObject.AddComponent<AudioSource>();
     }
 
     private AudioClip LoadClip(string path)
@@ -60,8 +44,6 @@ public class SoundManager : NormalSingleton<SoundManager>
     /// </summary>
     public void PlayBGM(string path, float volume, bool loop)
     {
-        CreateSources();
-
         AudioClip clip = LoadClip(path);
         if (clip == null)
         {
@@ -84,7 +66,6 @@ public class SoundManager : NormalSingleton<SoundManager>
 
     public void StopBGM()
     {
-        CreateSources();
         bgmSource.Stop();
     }
 
@@ -93,7 +74,6 @@ public class SoundManager : NormalSingleton<SoundManager>
     /// </summary>
     public void VolumeBGM(float volume)
     {
-        CreateSources();
         bgmVolumeFactor = volume;
         bgmSource.volume = bgmVolume * bgmVolumeFactor;
     }
@@ -103,8 +83,6 @@ public class SoundManager : NormalSingleton<SoundManager>
     /// </summary>
     public void PlaySFX(string path, float volume = 1f)
     {
-        CreateSources();
-
         AudioClip clip = LoadClip(path);
         if (clip == null)
         {

@@ -51,7 +51,6 @@ namespace UnityEngine
         public static void AddAsset(string path, Func<Object> build)
         {
             holdDepth++;
-            var start = held.Count;
             Object asset;
             try
             {
@@ -227,7 +226,6 @@ namespace UnityEngine
         static void Build(Action build)
         {
             holdDepth++;
-            var start = held.Count;
             try
             {
                 build();

@@ -153,6 +153,7 @@ namespace UnityEngine
         internal static void Step(float dt)
         {
             var bodies = Object.FindObjectsOfType<Rigidbody>();
+            var colliders = Colliders();
             foreach (var body in bodies)
             {
                 var frozen = (body.constraints & RigidbodyConstraints.FreezePosition) == RigidbodyConstraints.FreezePosition;
@@ -161,7 +162,7 @@ namespace UnityEngine
                 for (var i = 0; i < steps && body; i++)
                 {
                     body.transform.position += move / steps;
-                    Touch(body.gameObject);
+                    Touch(body.gameObject, colliders);
                 }
                 if ((body.constraints & RigidbodyConstraints.FreezeRotation) != RigidbodyConstraints.FreezeRotation && body.angularVelocity.sqrMagnitude > 0f)
                 {
@@ -172,16 +173,16 @@ namespace UnityEngine
             contacts.RemoveWhere(pair => !pair.Item1 || !pair.Item2 || !pair.Item1.gameObject.activeInHierarchy || !pair.Item2.gameObject.activeInHierarchy || !pair.Item1.Overlaps(pair.Item2));
         }
 
-        static void Touch(GameObject moving)
+        static void Touch(GameObject moving, List<Collider> colliders)
         {
             var mine = moving.GetComponent<Collider>();
             if (mine == null)
             {
                 return;
             }
-            foreach (var other in Colliders())
+            foreach (var other in colliders)
             {
-                if (other.gameObject == moving || !mine.Overlaps(other))
+                if (other.gameObject == moving || !other.gameObject.activeInHierarchy || !mine.Overlaps(other))
                 {
                     continue;
                 }
