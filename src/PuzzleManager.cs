@@ -98,6 +98,7 @@ public class PuzzleManager : MonoBehaviour
 
         //! 캐릭터 선택 모드 버튼
         modeGo = Instantiate(modePrefab, new Vector3(-1.75f, height + 2 - 0.25f, 0), Quaternion.identity, transform);
+        cubeMode = modeGo.GetComponent<ModeController>().GetCubeMode();
 
         CheckTutorial();
     }

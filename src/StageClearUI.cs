@@ -195,20 +195,17 @@ public class StageClearUI : MonoBehaviour
     /// <param name="showLevelUp">レベルアップ表示</param>
     public void SetData(int stageId, bool isCompleted, int starCount, long rewardGold = 0, long rewardExp = 0, long score = 0, bool showLevelUp = false)
     {
+        this.stageId = stageId;
         if (isCompleted)
         {
             completeRoot.SetActive(true);
             defeatRoot.SetActive(false);
-            // The fields are copied only on a win, so after a loss stageId keeps its previous
-            // value, 1001 on a fresh instance, and the ad check in the button handlers compares
-            // against that.
             this.isCompleted = isCompleted;
             this.starCount = starCount;
             this.rewardGold = rewardGold;
             this.rewardExp = rewardExp;
             this.score = score;
             this.showLevelUp = showLevelUp;
-            this.stageId = stageId;
             scoreText.text = "0";
             rewardGoldText.text = "0";
             rewardExpText.text = "0";

@@ -74,6 +74,8 @@ public class UserManager : NormalSingleton<UserManager>
         userData = new UserData();
 
         Save();
+        SetIsMusicOn(userData.isMusicOn);
+        SetIsSoundOn(userData.isSoundOn);
     }
 
     public bool ExistSaveData()

@@ -133,6 +133,8 @@ public class PanelTests : GameTest
         Assert.StartsWith("むかしむかし", TextOf("introTitle"));
         Assert.Equal(SystemLanguage.Japanese, UserManager.Instance.GetLanguage());
         Assert.Equal(0, UserManager.Instance.GetGold());
+        Assert.Equal(1f, AudioListener.volume);
+        Assert.NotEqual(0f, Find<SoundManager>().GetComponent<AudioSource>().volume);
     }
 
     [Fact]

@@ -75,6 +75,12 @@ public class PuzzlePlayTests : GameTest
         screen = Do("show");
         Assert.Contains("y   6.5  x....", screen);
         Assert.Contains("text playerHpText: 2 / 3", screen);
+
+        Do("drag 0 5 6 5", "tap 3 6.5", "tap -1.75 9.75", "tap 3 3.5", "wait 5", "click nextButton", "click nextButton");
+        var hp = TextOf("playerHpText");
+        Do("tap 0 6.5", "wait 2");
+        Assert.Contains("y   6.5  #....", Do("show"));
+        Assert.Equal(hp, TextOf("playerHpText"));
     }
 
     [Fact]

@@ -161,5 +161,10 @@ public class RuleTests : GameTest
 
         Assert.Contains("Ad: interstitial shown", printed);
         Assert.Equal("LobbyScene", Scene());
+
+        save.playCount = 2;
+        Win(2006, 1, save, "tap 0 8", "wait 2", "tap 1.5 8", "wait 2", "tap 3 8");
+        Assert.Equal("0 / 3", TextOf("playerHpText"));
+        Assert.Contains("Ad: interstitial shown", Do("click defeatRestartButton", "wait 1"));
     }
 }
