@@ -185,7 +185,7 @@ public static class Program
         return string.Format(CultureInfo.InvariantCulture, "({0:0.##}, {1:0.##})", p.x, p.y);
     }
 
-    /// <summary>The screen as text: scene, camera, texts, sliders, sprites, buttons, colliders and the puzzle.</summary>
+    /// <summary>The screen as text: scene, camera, texts, sliders, sprites, buttons, colliders, the lobby's player and marker, and the puzzle.</summary>
     static void Show()
     {
         Console.WriteLine("scene " + SceneManager.GetActiveScene().name);
@@ -207,9 +207,17 @@ public static class Program
         }
         Console.WriteLine("buttons: " + string.Join(", ", Object.FindObjectsOfType<Button>().Select(b => b.name)));
         var cubes = Object.FindObjectsOfType<CubeController>();
-        foreach (var collider in Object.FindObjectsOfType<Collider>().Where(c => c.GetComponent<CubeController>() == null))
+        var objects = Object.FindObjectsOfType<Collider>().Where(c => c.GetComponent<CubeController>() == null).Select(c => c.gameObject).ToList();
+        var lobby = Object.FindObjectsOfType<LobbyManager>().FirstOrDefault();
+        if (lobby != null)
         {
-            Console.WriteLine("object " + collider.name + " at " + Position(collider.transform.position));
+            objects.AddRange(Object.FindObjectsOfType<Animator>().Select(a => a.gameObject));
+            objects.Add(lobby.marker);
+        }
+        foreach (var go in objects)
+        {
+            var stars = go.GetComponentInChildren<StarController>();
+            Console.WriteLine("object " + go.name + " at " + Position(go.transform.position) + (stars == null ? "" : " stars " + stars.starList.Count(s => s.activeSelf)));
         }
         foreach (var tmp in Object.FindObjectsOfType<TextMeshPro>().Where(t => t.name.StartsWith("Text - Clear")))
         {

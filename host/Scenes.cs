@@ -202,6 +202,9 @@ public static class Scenes
         {
             clear.starEffectList.Add(Child(complete, "starEffect" + i));
             clear.starImageList.Add(Child(complete, "starImage" + i));
+            clear.starImageList[i - 1].AddComponent<Image>().sprite = new Sprite { name = "star" };
+            clear.starEffectList[i - 1].SetActive(false);
+            clear.starImageList[i - 1].SetActive(false);
         }
         Fill(stage);
     }
@@ -262,13 +265,27 @@ public static class Scenes
             {
                 var tower = new GameObject(floor).AddComponent<TowerController>();
                 tower.stageController = Marker(tower.transform, 0).GetComponent<StageController>();
-                tower.stageController.name = "floor";
+                tower.stageController.name = floor;
                 return tower.gameObject;
             });
         }
         Panel<ShopItemElement>("Prefabs/ShopItemElement");
         Panel<PuzzleElement>("Prefabs/PuzzleElement");
-        Panel<HelpUI>("Prefabs/Panel - Help");
+        Engine.AddAsset("Prefabs/Panel - Help", () =>
+        {
+            var help = Child(null, "Panel - Help").AddComponent<HelpUI>();
+            foreach (var tab in new[] { "control", "rule" })
+            {
+                var panel = Child(help.transform, tab + "Panel");
+                typeof(HelpUI).GetField(tab + "Panel").SetValue(help, panel);
+                for (var i = 1; i <= 3; i++)
+                {
+                    var name = tab + "Section" + i + "Text";
+                    typeof(HelpUI).GetField(name).SetValue(help, Add<Text>(panel.transform, name));
+                }
+            }
+            return Fill(help).gameObject;
+        });
         Panel<BalloonGUI>("Prefabs/BalloonGUI");
         Panel<MessageBoxGUI>("Prefabs/Panel - MessageBox");
         Panel<DialogueGUI>("Prefabs/Panel - Dialogue");

@@ -3,6 +3,7 @@
 // scripts use (Camera, Canvas, Renderer, MeshFilter, Animator, AudioSource) with their assets.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -381,15 +382,12 @@ namespace UnityEngine
         public bool loop;
         public bool mute;
 
-        /// <summary>Stand-in only: the clips started on this source, in order.</summary>
-        public readonly List<AudioClip> Played = new List<AudioClip>();
-
         public bool isPlaying { get; private set; }
 
         public void Play()
         {
             isPlaying = clip != null;
-            Played.Add(clip);
+            Heard(clip, volume, loop);
         }
 
         public void Stop()
@@ -399,7 +397,13 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip oneShot, float volumeScale)
         {
-            Played.Add(oneShot);
+            Heard(oneShot, volume * volumeScale, false);
+        }
+
+        /// <summary>Stand-in only: prints the clip started and the volume heard through the listener.</summary>
+        static void Heard(AudioClip started, float sourceVolume, bool looping)
+        {
+            Debug.Log(string.Format(CultureInfo.InvariantCulture, "Sound: {0}{1} volume {2:0.##}", started.name, looping ? " (loop)" : "", sourceVolume * AudioListener.volume));
         }
     }
 }

@@ -27,7 +27,7 @@ public class BattleTests : GameTest
         ToLobby(SaveAt(1001, 2));
         EnterPuzzle(1001, 2);
         CloseDialogue();
-        Do("drag 0 8 6 8", "drag 0 5 6 5", "drag 1.5 6.5 1.5 2", "drag 4.5 6.5 4.5 2", "wait 16");
+        Do("tap 0 6.5", "wait 2", "drag 0 8 6 8", "drag 0 5 6 5", "drag 1.5 6.5 1.5 2", "drag 4.5 6.5 4.5 2", "wait 16");
     }
 
     void LoseStage1001()
@@ -66,8 +66,8 @@ public class BattleTests : GameTest
         WinStage1001();
 
         Assert.Contains("Death", Find<EnemyController>().GetComponent<Animator>().Triggers);
-        Assert.NotNull(GameObject.Find("starImage3"));
-        Assert.Equal("10,000", TextOf("scoreText"));
+        Assert.Equal(2, Do("show").Split(System.Environment.NewLine).Count(line => line.StartsWith("image starImage")));
+        Assert.Equal("9,000", TextOf("scoreText"));
         Assert.Equal("50", TextOf("rewardGoldText"));
         Assert.Equal("15", TextOf("rewardExpText"));
         Assert.Equal("2", Find<LevelUpGUI>().levelText.text);
@@ -126,13 +126,13 @@ public class BattleTests : GameTest
         EnterPuzzle(1001, 0);
         CloseDialogue();
 
-        Do("click helpButton");
-        Assert.NotNull(GameObject.Find("controlPanel"));
-        Assert.Null(GameObject.Find("rulePanel"));
+        var controls = Do("click helpButton", "show");
+        Assert.Contains("text controlSection3Text: ", controls);
+        Assert.DoesNotContain("ruleSection", controls);
 
-        Do("click ruleTab");
-        Assert.Null(GameObject.Find("controlPanel"));
-        Assert.NotNull(GameObject.Find("rulePanel"));
+        var rules = Do("click ruleTab", "show");
+        Assert.DoesNotContain("controlSection", rules);
+        Assert.Contains("text ruleSection3Text: ", rules);
 
         Do("click closeButton");
         Assert.Null(Find<HelpUI>());
@@ -161,20 +161,16 @@ public class BattleTests : GameTest
     [Fact]
     public void MusicAndEffectsComeFromTheAudioTableAndRespectMusicAndSoundOff()
     {
-        var save = SaveAt(1001, 0);
-        save.isMusicOn = false;
-        save.isSoundOn = false;
-        ToLobby(save);
-        EnterPuzzle(1001, 0);
-        CloseDialogue();
-        Do("tap 3 6.5");
+        Start(SaveAt(1001, 0));
+        Assert.Contains("Sound: Lobby (loop) volume 0.8", Do("wait 3"));
 
-        var sources = Object.FindObjectsOfType<AudioSource>().Where(s => s.GetComponent<SoundManager>() != null).ToList();
-        Assert.Equal("NormalStage", sources[0].clip.name);
-        Assert.True(sources[0].isPlaying && sources[0].loop);
-        Assert.Equal(0f, sources[0].volume);
-        Assert.Equal("RotateCube", sources[1].Played.Last().name);
-        Assert.Equal(0f, AudioListener.volume);
+        var musicOff = Do("click settingButton", "click musicOnOffButton", "click closeButton", "tap 0 0", "click button 1", "wait 7");
+        Assert.Contains("Sound: Click volume 0.8", musicOff);
+        Assert.Contains("Sound: NormalStage (loop) volume 0" + System.Environment.NewLine, musicOff);
+        CloseDialogue();
+        Assert.Contains("Sound: RotateCube volume 0.8", Do("tap 3 6.5"));
+
+        Assert.Contains("Sound: RotateCube volume 0" + System.Environment.NewLine, Do("click pauseButton", "click soundOnOffButton", "click closeButton", "tap 3 6.5"));
     }
 
     [Fact]

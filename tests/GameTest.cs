@@ -50,7 +50,7 @@ public abstract class GameTest : IDisposable
     {
         Start(save);
         Do("wait 3");
-        for (var i = 0; i < 5 && Do("click nextButton").Length == 0; i++)
+        for (var i = 0; i < 5 && !Do("click nextButton").Contains("no active button"); i++)
         {
         }
     }

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -71,17 +72,18 @@ public class TitleLobbyTests : GameTest
         save.userStageStats.Add(new UserStageData { stageId = 1002, starCount = 2 });
         ToLobby(save);
 
+        var screen = Do("show");
         Assert.Equal("Golden Desert", TextOf("worldTitleText"));
-        Assert.Contains("camera at (40, 10)", Do("show"));
-        Assert.True(Find<Transform>("marker").position == new Vector3(40f, 2f, 0f));
-        var player = Find<Animator>();
-        Assert.Equal("Wizard(Clone)", player.name);
-        Assert.True(player.transform.position == new Vector3(40f, 0.2f, 0.1f));
+        Assert.Contains("camera at (40, 10)", screen);
+        Assert.Contains("object marker at (40, 2)", screen);
+        Assert.Contains("object Wizard(Clone) at (40, 0.2)", screen);
+        Assert.Contains("object Stage1001 at (0, 0) stars 3", screen);
+        Assert.Contains("object Stage1002 at (4, 0) stars 2", screen);
+        Assert.Contains("object Stage2006 at (40, 0) stars 0", screen);
 
         Do("click prevWorldButton", "wait 1");
         Assert.Equal("Green Meadow", TextOf("worldTitleText"));
         Assert.Contains("camera at (0, 10)", Do("show"));
-        Assert.Equal(new[] { 3, 2, 0 }, new[] { "Stage1001", "Stage1002", "Stage2006" }.Select(Stars));
 
         Do("click nextWorldButton", "wait 1");
         Assert.Equal("Golden Desert", TextOf("worldTitleText"));
@@ -106,7 +108,10 @@ public class TitleLobbyTests : GameTest
     public void TowerBuildsClearedAndOpenFloorsAndEntersAtTheOpenFloor()
     {
         ToLobby(new UserData { isShownIntro = true, isFirstLobby = false, maxStageId = 2006, maxTowerStageId = 100002 });
-        Assert.Equal("TowerFloorCleared(Clone) TowerFloor(Clone) TowerFloorYet(Clone)", Floors());
+        var lobby = Do("show");
+        Assert.Contains("object TowerFloorCleared at (200, -3) stars 0", lobby);
+        Assert.Contains("object TowerFloor at (200, -1.25) stars 0", lobby);
+        Assert.Contains("object TowerFloorYet at (200, 0.5)" + Environment.NewLine, lobby);
 
         var tower = Do("click towerEnterButton", "wait 1", "show");
         Assert.Contains("camera at (200, 11.75)", tower);
@@ -124,9 +129,10 @@ public class TitleLobbyTests : GameTest
     {
         ToLobby(new UserData { isShownIntro = true, isFirstLobby = false, lastWorldId = 101 });
 
-        Assert.Contains("camera at (200, 10)", Do("wait 1", "show"));
-        Assert.Equal("TowerFloor(Clone) TowerFloorYet(Clone) TowerFloorYet(Clone)", Floors());
-        Assert.Null(Object.FindObjectsOfType<TowerController>().Single(f => f.stageId == 100002).GetComponentInChildren<StarController>());
+        var screen = Do("wait 1", "show");
+        Assert.Contains("camera at (200, 10)", screen);
+        Assert.Contains("object TowerFloor at (200, -3) stars 0", screen);
+        Assert.Contains("object TowerFloorYet at (200, -1.25)" + Environment.NewLine, screen);
     }
 
     [Fact]
@@ -196,7 +202,9 @@ public class TitleLobbyTests : GameTest
         Do("wait 2", "tap 0 8", "tap 3 8", "tap 6 8", "drag 0 6.5 6 6.5", "drag 0 5 6 5", "drag 0 3.5 6 3.5", "wait 14");
         Do("click closeButton", "click lobbyButton", "wait 3");
 
-        Assert.Equal("TowerFloorCleared(Clone) TowerFloorCleared(Clone) TowerFloor(Clone)", Floors());
+        var screen = Do("show");
+        Assert.Contains("object TowerFloorCleared at (200, -1.25)", screen);
+        Assert.Contains("object TowerFloor at (200, 0.5)", screen);
         Do("tap 200 -1.25");
         Assert.NotNull(Find<StageUI>());
     }
@@ -213,15 +221,5 @@ public class TitleLobbyTests : GameTest
         Do("wait 2");
         Assert.Equal("1", TextOf("levelText"));
         Assert.Equal("0", TextOf("goldText"));
-    }
-
-    static string Floors()
-    {
-        return string.Join(" ", Object.FindObjectsOfType<TowerController>().OrderBy(f => f.transform.position.y).Select(f => f.name));
-    }
-
-    static int Stars(string marker)
-    {
-        return GameObject.Find(marker).GetComponentInChildren<StarController>().starList.Count(s => s.activeSelf);
     }
 }
