@@ -133,6 +133,7 @@ public class TitleLobbyTests : GameTest
         Assert.Contains("camera at (200, 10)", screen);
         Assert.Contains("object TowerFloor at (200, -3) stars 0", screen);
         Assert.Contains("object TowerFloorYet at (200, -1.25)" + Environment.NewLine, screen);
+        Assert.Contains("object TowerFloorYet at (200, 0.5)" + Environment.NewLine, screen);
     }
 
     [Fact]
@@ -203,6 +204,7 @@ public class TitleLobbyTests : GameTest
         Do("click closeButton", "click lobbyButton", "wait 3");
 
         var screen = Do("show");
+        Assert.Contains("object TowerFloorCleared at (200, -3)", screen);
         Assert.Contains("object TowerFloorCleared at (200, -1.25)", screen);
         Assert.Contains("object TowerFloor at (200, 0.5)", screen);
         Do("tap 200 -1.25");
