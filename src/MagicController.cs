@@ -95,8 +95,9 @@ public class MagicController : MonoBehaviour
         }
 
         // Removing the Rigidbody stops the projectile moving while it waits out the delay before
-        // being destroyed.
+        // being destroyed, and turning its collider off keeps it from hitting anything else.
         Destroy(GetComponent<Rigidbody>());
+        GetComponent<Collider>().enabled = false;
 
         var impactObject = Instantiate(impactPrefab, transform.position, transform.rotation);
         // 기술 타입에 따른 마법 충돌 효과에 맞는 사운드 재생

@@ -1,6 +1,7 @@
 // Stand-in for Unity's physics (UnityEngine), plain: rigidbodies move by their velocity unless frozen,
 // torque spins them within maxAngularVelocity, and collider overlaps that begin send OnTriggerEnter to
-// the behaviours of both objects when one of them has a Rigidbody. No gravity, no collision response.
+// the behaviours of both objects when one of them has a Rigidbody; a disabled collider touches nothing.
+// No gravity, no collision response.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -65,6 +66,7 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool isTrigger;
+        public bool enabled = true;
 
         internal virtual Vector3 Extents
         {
@@ -182,7 +184,7 @@ namespace UnityEngine
             }
             foreach (var other in colliders)
             {
-                if (other.gameObject == moving || !other.gameObject.activeInHierarchy || !mine.Overlaps(other))
+                if (other.gameObject == moving || !mine.enabled || !other.enabled || !other.gameObject.activeInHierarchy || !mine.Overlaps(other))
                 {
                     continue;
                 }

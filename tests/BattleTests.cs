@@ -17,6 +17,15 @@ public class BattleTests : GameTest
         }
     }
 
+    /// <summary>Enters a puzzle of a stage played before, so the monster makes no introduction.</summary>
+    void EnterPlayedStage(int stageId, int puzzleIndex)
+    {
+        var save = SaveAt(stageId, puzzleIndex);
+        save.userStageStats.Add(new UserStageData { stageId = stageId });
+        ToLobby(save);
+        EnterPuzzle(stageId, puzzleIndex);
+    }
+
     void SolveCross()
     {
         Do("drag 0 5 6 5", "tap 3 6.5", "tap 3 3.5");
@@ -58,6 +67,17 @@ public class BattleTests : GameTest
         Assert.Equal("2 / 3", TextOf("enemyHpText"));
         Assert.Equal("3 / 3", TextOf("playerHpText"));
         Assert.Same(Find<PlayerController>().gameObject, Find<HudController>("playerHud").target);
+    }
+
+    [Fact]
+    public void ABlastStillOnThePlayerIsNotStruckAgainByTheNextBlast()
+    {
+        EnterPlayedStage(3001, 0);
+
+        var printed = Do("tap 1.5 8", "wait 1.5", "tap 4.5 8", "wait 1");
+
+        Assert.Equal("1 / 3", TextOf("playerHpText"));
+        Assert.Equal(2, printed.Split(System.Environment.NewLine).Count(line => line.StartsWith("Sound: FireImpact")));
     }
 
     [Fact]
