@@ -430,11 +430,11 @@ public class StageManager : MonoBehaviour
             // SetAdditionalData(3.0F) is passed to the controller for this case.
             rigidBody.constraints = RigidbodyConstraints.FreezeAll;
 
-            if (puzzleData.Attackprefab.Equals("FrostSwords") || puzzleData.Attackprefab.Equals("Metheo"))
+            if (fromPlayer && (puzzleData.Attackprefab.Equals("FrostSwords") || puzzleData.Attackprefab.Equals("Metheo")))
             {
 
-                // These two prefabs fall diagonally from 30 units up and to the right onto the
-                // enemy, then are destroyed when the move ends.
+                // The player's two falling prefabs drop diagonally from 30 units up and to the
+                // right onto the enemy, then are destroyed when the move ends.
                 magicGo.transform.position = new Vector3(enemyRoot.position.x + 30.0F, enemyRoot.position.y + 30.0F, enemyRoot.position.z);
                 magicGo.transform.DOMove(new Vector3(-30.0F, -30.0F, 0.0F), 1.0F).SetRelative(true).OnComplete(() =>
                 {

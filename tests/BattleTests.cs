@@ -81,6 +81,16 @@ public class BattleTests : GameTest
     }
 
     [Fact]
+    public void TheMonstersBlastLandsOnThePlayerWhileThePuzzlesSpellIsAFallingStrike()
+    {
+        EnterPlayedStage(3001, 3);
+
+        Do("tap 4.5 8", "wait 1");
+
+        Assert.Equal("2 / 3", TextOf("playerHpText"));
+    }
+
+    [Fact]
     public void WinningTheLastPuzzleKillsTheMonsterPaysOutLevelsUpAndOpensTheNextStage()
     {
         WinStage1001();
