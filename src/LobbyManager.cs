@@ -569,8 +569,11 @@ public class LobbyManager : MonoBehaviour {
 
 		var furthestStageId = UserManager.Instance.GetMaxStageId ();
 		var data = ResourceManager.Instance.GetStageData (furthestStageId);
-		// Leaving the tower returns to the world of the furthest stage.
-		worldIndex = FindWorldIndexFromWorldId (data.Worldid);
+		// Leaving the tower returns to the world of the furthest stage. If that world is not in
+		// worldList, worldIndex keeps its current value.
+		var wIndex = FindWorldIndexFromWorldId (data.Worldid);
+		if (wIndex != -1)
+			worldIndex = wIndex;
 		isEnterTower = false;
 		UpdateWorldIndex (true);
 	}
