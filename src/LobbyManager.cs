@@ -55,6 +55,7 @@ public class LobbyManager : MonoBehaviour {
 	private int maxTowerFloorIndex;
 
 	private GameObject playerGo;
+	private GameObject towerCap;
 
 	
 	void Awake() {
@@ -85,6 +86,13 @@ public class LobbyManager : MonoBehaviour {
 
 		var list = ResourceManager.Instance.GetStageList (ResourceManager.TowerWorldId);
 
+		// A later enable builds the tower again, so the floors and cap built before are removed.
+		foreach (var floor in towerFloorList)
+			Destroy (floor);
+		towerFloorList.Clear ();
+		if (towerCap != null)
+			Destroy (towerCap);
+
 		for (var i = 0; i < list.Count; i++) {
 
 			var data = list [i];
@@ -113,6 +121,7 @@ public class LobbyManager : MonoBehaviour {
 		}
 
 		var cap = Instantiate (capPrefab, towerWorld.transform);
+		towerCap = cap;
 		cap.transform.localPosition = new Vector3 (0f, -3f + 1.75f * list.Count, 3);
 
 		// The upper scroll bound follows the highest enterable floor, with the same 1.75 spacing.
