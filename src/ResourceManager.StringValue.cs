@@ -62,5 +62,6 @@ public partial class ResourceManager
         public const int SETTING_RESET_BUTTON_TEXT = 120;
         public const int ACHIEVEMENT_BUTTON_TEXT = 121;
         public const int LEADERBOARD_BUTTON_TEXT = 122;
+        public const int MESSAGE_BOX_NOT_BOUGHT = 123;
     }
 }

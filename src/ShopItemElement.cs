@@ -140,7 +140,7 @@ public class ShopItemElement : MonoBehaviour
         if (NormalSingleton<UserManager>.Instance.IsBoughtShopItem(shopId) == false)
         {
             // 구매하지 않은 물건
-            GameUtility.OpenMessageBox(ResourceManager.GetString(ResourceManager.RESOURCE_STRING_VALUE.MESSAGE_BOX_TITLE), ResourceManager.GetString(ResourceManager.RESOURCE_STRING_VALUE.MESSAGE_BOX_ALREADY_BOUGHT), true);
+            GameUtility.OpenMessageBox(ResourceManager.GetString(ResourceManager.RESOURCE_STRING_VALUE.MESSAGE_BOX_TITLE), ResourceManager.GetString(ResourceManager.RESOURCE_STRING_VALUE.MESSAGE_BOX_NOT_BOUGHT), true);
             return;
         }
 
