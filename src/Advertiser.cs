@@ -117,7 +117,11 @@ public class Advertiser : NormalSingleton<Advertiser>
     {
         string interstitialId = "ca-app-pub-0000000000000000/1111111111";
 
-        // Every call builds a new interstitial and replaces the one held before.
+        // Every call destroys the interstitial held before and builds a new one.
+        if (interstitial != null)
+        {
+            interstitial.Destroy();
+        }
         interstitial = new InterstitialAd(interstitialId);
         AdRequest request = new AdRequest.Builder().AddTestDevice("YOUR_TEST_DEVICE_ID").Build();
 

@@ -123,6 +123,7 @@ namespace GoogleMobileAds.Api
     public class InterstitialAd
     {
         private bool loaded;
+        private bool destroyed;
 
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 
@@ -132,7 +133,19 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request)
         {
-            MobileAds.Answer(() => loaded = true, e => OnAdFailedToLoad?.Invoke(this, e));
+            MobileAds.Answer(() => loaded = !destroyed, e =>
+            {
+                if (!destroyed)
+                {
+                    OnAdFailedToLoad?.Invoke(this, e);
+                }
+            });
+        }
+
+        public void Destroy()
+        {
+            destroyed = true;
+            loaded = false;
         }
 
         public bool IsLoaded()
