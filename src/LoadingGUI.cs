@@ -33,7 +33,7 @@ public class LoadingGUI : MonoBehaviour
             totalProgress = 0;
             foreach (var sceneLoadingOperation in loadingOperations)
             {
-                totalProgress += sceneLoadingOperation.progress;
+                totalProgress += sceneLoadingOperation.progress / loadingOperations.Count;
                 SetPercent(totalProgress);
             }
             if (totalProgress>=0.8f)
