@@ -457,7 +457,7 @@ public class StageManager : MonoBehaviour
             bool isBlastAnimation = NormalSingleton<ResourceManager>.Instance.GetPuzzleDataList(currentStageId)[currentPuzzleIndex].Attackanimation.Equals("Blast");
             if (lastAttack)
             {
-                dungeonCamera.transform.DOMove(playerRoot.position + new Vector3(-5.0F, 3.0F, 5.0F), 1.0F).OnUpdate(() =>
+                yield return dungeonCamera.transform.DOMove(playerRoot.position + new Vector3(-5.0F, 3.0F, 5.0F), 1.0F).OnUpdate(() =>
                 {
                     dungeonCamera.transform.LookAt(playerRoot.position);
                 }).WaitForCompletion();
