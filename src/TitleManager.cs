@@ -50,7 +50,7 @@ public class TitleManager : MonoBehaviour
         if (Application.platform == RuntimePlatform.Android ||
             Application.platform == RuntimePlatform.WindowsEditor)
         {
-            if (Input.GetKey(KeyCode.Escape))
+            if (Input.GetKey(KeyCode.Escape) && !isSkip)
             {
                 OnSkip();
             }
