@@ -33,7 +33,11 @@ public class DragQuad : MonoBehaviour
         // order would make it face away and be culled.
         int[] id = { 0, 2, 1, 2, 3, 1 };
 
-        // A new Mesh is created on every call, so repeated calls allocate a fresh mesh each time.
+        // A new Mesh is created on every call; the one made by the call before is destroyed.
+        if (meshFilter.mesh != null)
+        {
+            Destroy(meshFilter.mesh);
+        }
         meshFilter.mesh = new Mesh();
         meshFilter.mesh.SetVertices(v);
         meshFilter.mesh.SetNormals(n);
