@@ -50,7 +50,7 @@ public class Advertiser : NormalSingleton<Advertiser>
         // is called again.
         if (!isInitialized)
         {
-            MobileAds.Initialize((string)"ca-app-pub-0000000000000000~0000000000");
+            MobileAds.Initialize("ca-app-pub-0000000000000000~0000000000");
             isInitialized = true;
             NormalSingleton<Advertiser>.Instance.RequestBanner();
         }

@@ -69,7 +69,7 @@ public class LobbyManager : MonoBehaviour {
 		if(eventSystem != null) eventSystem.pixelDragThreshold = (int)(THRESHOLDCM * Screen.dpi / INCHCONSTANT);
 
 		// Keeps the screen on while the lobby is open.
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 	}
 
 	/// <summary>

@@ -187,10 +187,10 @@ public class StageManager : MonoBehaviour
 
         // Add a BoxCollider to enemy GO
 
-        Collider boxCollider = enemyGo.AddComponent<BoxCollider>();
-        (boxCollider as BoxCollider).center = new Vector3(0, 1, 0);
-        (boxCollider as BoxCollider).size = new Vector3(1, 2, 1);
-        (boxCollider as BoxCollider).isTrigger = true;
+        BoxCollider boxCollider = enemyGo.AddComponent<BoxCollider>();
+        boxCollider.center = new Vector3(0, 1, 0);
+        boxCollider.size = new Vector3(1, 2, 1);
+        boxCollider.isTrigger = true;
 
         // Create player GO and set position
 
@@ -222,9 +222,9 @@ public class StageManager : MonoBehaviour
         // Add a BoxCollider to player GO
 
         boxCollider = playerGo.AddComponent<BoxCollider>();
-        (boxCollider as BoxCollider).center = new Vector3(0, 1, 0);
-        (boxCollider as BoxCollider).size = new Vector3(1, 2, 1);
-        (boxCollider as BoxCollider).isTrigger = true;
+        boxCollider.center = new Vector3(0, 1, 0);
+        boxCollider.size = new Vector3(1, 2, 1);
+        boxCollider.isTrigger = true;
 
         // Hide HUD
 
