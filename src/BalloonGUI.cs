@@ -64,17 +64,15 @@ public class BalloonGUI : MonoBehaviour
         }
         Vector2 cs = canvas.GetComponent<RectTransform>().sizeDelta;
 
-        Vector3 pos = Vector3.zero;
-
         // Lifts the anchor above the target by the magnitude of its scale; a scale of (1,1,1)
         // raises it by about 1.73 units.
-        pos = dungeonCamera.WorldToScreenPoint(target.transform.position + new Vector3(0, 1 * target.transform.localScale.magnitude, 0) + offset);
+        Vector3 pos = dungeonCamera.WorldToScreenPoint(target.transform.position + new Vector3(0, 1 * target.transform.localScale.magnitude, 0) + offset);
 
         Vector2 posOnCanvas = new Vector2(pos.x / Screen.width * cs.x, pos.y / Screen.height * cs.y);
 
         // Converts canvas units to an offset from the centre. On a 1920x1080 canvas, screen point
         // (0,0) becomes (-960,-540).
-        GetComponent<RectTransform>().anchoredPosition = (posOnCanvas) - canvas.GetComponent<RectTransform>().sizeDelta / 2f;
+        GetComponent<RectTransform>().anchoredPosition = posOnCanvas - canvas.GetComponent<RectTransform>().sizeDelta / 2f;
 
         // Making it the last sibling draws it over the other canvas children every frame.
         transform.SetAsLastSibling();

@@ -32,8 +32,8 @@ public class HudController : MonoBehaviour
         // must exist under those names or this throws.
         if (!canvas)
         {
-            canvas = GameObject.Find("Canvas").GetComponent<Canvas>();;
-            dungeonCamera = GameObject.Find("Dungeon Camera").GetComponent<Camera>();;
+            canvas = GameObject.Find("Canvas").GetComponent<Canvas>();
+            dungeonCamera = GameObject.Find("Dungeon Camera").GetComponent<Camera>();
             transform.SetParent(canvas.gameObject.transform);
             transform.localPosition = Vector3.zero;
             transform.localScale = Vector3.one;

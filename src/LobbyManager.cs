@@ -96,7 +96,7 @@ public class LobbyManager : MonoBehaviour {
 		for (var i = 0; i < list.Count; i++) {
 
 			var data = list [i];
-			var newObj = default(GameObject);
+			GameObject newObj;
 			var isEnterable = true;
 			// A floor counts as cleared only when its last puzzle is cleared. Otherwise, if its
 			// first puzzle can be entered, it is the open floor. Anything else is shown as not yet
@@ -120,9 +120,8 @@ public class LobbyManager : MonoBehaviour {
 			towerFloorList.Add (newObj);
 		}
 
-		var cap = Instantiate (capPrefab, towerWorld.transform);
-		towerCap = cap;
-		cap.transform.localPosition = new Vector3 (0f, -3f + 1.75f * list.Count, 3);
+		towerCap = Instantiate (capPrefab, towerWorld.transform);
+		towerCap.transform.localPosition = new Vector3 (0f, -3f + 1.75f * list.Count, 3);
 
 		// The upper scroll bound follows the highest enterable floor, with the same 1.75 spacing.
 		// With towerMinY 10 and floor index 4, the bound is 10 + 7 = 17. If no floor is enterable,
@@ -259,9 +258,6 @@ public class LobbyManager : MonoBehaviour {
 		// worldList, worldIndex keeps its current value.
 		for (int i = 0; i < worldList.Count; ++i) {
 			if (worldList [i].GetComponent<WorldController> ().worldId == data.Worldid) {
-				if (worldIndex == i)
-					break;
-				
 				worldIndex = i;
 				break;
 			}

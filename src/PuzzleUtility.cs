@@ -98,13 +98,12 @@ public class PuzzleUtility
     /// </summary>
     public static Color32 ConvertAndroidColor(uint aCol)
     {
-        byte alpha = 0xff;
         return new Color32
         {
             b = (byte)(aCol & 0xff),
             g = (byte)((aCol >> 8) & 0xff),
             r = (byte)((aCol >> 16) & 0xff),
-            a = alpha
+            a = 0xff
         };
     }
 

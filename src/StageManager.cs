@@ -117,8 +117,7 @@ public class StageManager : MonoBehaviour
     {
         // Both capitalisations of the right-hand bone are tried because prefabs name it either
         // way. The result is null if neither exists.
-        Transform hand = null;
-        hand = go.transform.FindDeepChild("hand_r");
+        Transform hand = go.transform.FindDeepChild("hand_r");
         if (null == hand) hand = go.transform.FindDeepChild("Hand_R");
 
         return hand;
@@ -333,9 +332,8 @@ public class StageManager : MonoBehaviour
             dungeonCamera.transform.DORotateQuaternion(defaultCameraRotation, 0.5F);
             yield return new WaitForSeconds(0.5F);
         }
-        {
-            PlayPuzzle();
-        }
+
+        PlayPuzzle();
 
         // The enemy timer starts only after the first puzzle is shown, so the intro never costs
         // the player time.
@@ -400,7 +398,7 @@ public class StageManager : MonoBehaviour
         )
         {
             magicGo.transform.position = sourceHand.position;
-            Collider collider = magicGo.AddComponent<SphereCollider>();
+            magicGo.AddComponent<SphereCollider>();
             Rigidbody rigidBody = magicGo.AddComponent<Rigidbody>();
             // This check reads the stage's animation even for player attacks, so a "Throw" stage
             // also spins the player's projectiles.
@@ -424,7 +422,7 @@ public class StageManager : MonoBehaviour
             magic.SetAdditionalData(3.0F);
 
             magicGo.transform.position = target.position;
-            Collider collider = magicGo.AddComponent<SphereCollider>();
+            magicGo.AddComponent<SphereCollider>();
             Rigidbody rigidBody = magicGo.AddComponent<Rigidbody>();
             // The blast is pinned at the target and does not move under physics.
             // SetAdditionalData(3.0F) is passed to the controller for this case.
