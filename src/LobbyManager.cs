@@ -405,7 +405,7 @@ public class LobbyManager : MonoBehaviour {
 			var gold = UserManager.Instance.ProcessAdReward();
 			UpdateUserData();
 
-			GameUtility.OpenMessageBox(ResourceManager.GetString(17), string.Format(ResourceManager.GetString(43), gold), true);
+			GameUtility.OpenMessageBox(ResourceManager.GetString(ResourceManager.RESOURCE_STRING_VALUE.MESSAGE_BOX_TITLE), string.Format(ResourceManager.GetString(43), gold), true);
 		}
 		else if(gameEvent.command.Equals("OnStageChange")) {
 			var data = ResourceManager.Instance.GetStageData((int)gameEvent.longParam);
@@ -539,7 +539,7 @@ public class LobbyManager : MonoBehaviour {
 		// Worlds with an id above the furthest stage's world are locked. This relies on worldList
 		// being ordered by ascending worldId.
 		if (wid > data.Worldid) {
-			GameUtility.OpenMessageBox(ResourceManager.GetString(17), ResourceManager.GetString(40), true);
+			GameUtility.OpenMessageBox(ResourceManager.GetString(ResourceManager.RESOURCE_STRING_VALUE.MESSAGE_BOX_TITLE), ResourceManager.GetString(40), true);
 			return;
 		}
 
@@ -602,7 +602,7 @@ public class LobbyManager : MonoBehaviour {
 	}
 
 	void OnGift() {
-		GameUtility.OpenMessageBox (ResourceManager.GetString (17), ResourceManager.GetString (68), false, OnConfirmGift);
+		GameUtility.OpenMessageBox (ResourceManager.GetString (ResourceManager.RESOURCE_STRING_VALUE.MESSAGE_BOX_TITLE), ResourceManager.GetString (68), false, OnConfirmGift);
 	}
 
 	void OnMoreGold() {
@@ -636,6 +636,6 @@ public class LobbyManager : MonoBehaviour {
 			return;
 
 		isDisplayingExitPopup = true;
-		GameUtility.OpenMessageBox (ResourceManager.GetString (17), ResourceManager.GetString (37), false, OnConfirmExit);
+		GameUtility.OpenMessageBox (ResourceManager.GetString (ResourceManager.RESOURCE_STRING_VALUE.MESSAGE_BOX_TITLE), ResourceManager.GetString (37), false, OnConfirmExit);
 	}
 }

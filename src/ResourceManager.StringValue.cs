@@ -1,6 +1,5 @@
 /// <summary>
-/// String table ids the screens read by name. Ids that the code also reads as plain numbers keep
-/// those numbers.
+/// String table ids the screens read by name.
 /// </summary>
 public partial class ResourceManager
 {

@@ -249,7 +249,7 @@ public class StageManager : MonoBehaviour
         basementGo2.transform.localPosition = Vector3.zero;
         basementGo2.transform.localRotation = Quaternion.identity;
 
-        if (stageData.Stagetype.Contains("Boss"))
+        if (stageData.Stagetype.Contains(Define.TableData.StageType.Boss))
         {
             NormalSingleton<SoundManager>.Instance.Play(AudioClipKey.BossStage);
         }
@@ -271,7 +271,7 @@ public class StageManager : MonoBehaviour
         {
             bgList[2].SetActive(true);
         }
-        else if (stageData.Worldid == 101)
+        else if (stageData.Worldid == ResourceManager.TowerWorldId)
         {
             bgList[3].SetActive(true);
         }
@@ -313,7 +313,7 @@ public class StageManager : MonoBehaviour
 
             monsterName.text = stageData.Title();
             monsterInfoGo.SetActive(true);
-            if (stageData.Stagetype.Contains("Boss"))
+            if (stageData.Stagetype.Contains(Define.TableData.StageType.Boss))
             {
                 enemyGo.GetComponent<Animator>().SetTrigger("IntroBoss");
             }
@@ -697,7 +697,7 @@ public class StageManager : MonoBehaviour
         if (isCleared)
         {
             StageTableData stageData = NormalSingleton<ResourceManager>.Instance.GetStageData(currentStageId);
-            if (stageData.Stagetype.Contains("Boss"))
+            if (stageData.Stagetype.Contains(Define.TableData.StageType.Boss))
             {
                 // Boss stages wait one extra second before the result panel appears.
                 delay += 1.0F;
@@ -941,7 +941,7 @@ public class StageManager : MonoBehaviour
     IEnumerator CoReachMaximumStar()
     {
         yield return new WaitForSeconds(3.0F);
-        GameUtility.OpenMessageBox(ResourceManager.GetString(17), ResourceManager.GetString(72), false, OnConfirmReachMaximumStar);
+        GameUtility.OpenMessageBox(ResourceManager.GetString(ResourceManager.RESOURCE_STRING_VALUE.MESSAGE_BOX_TITLE), ResourceManager.GetString(72), false, OnConfirmReachMaximumStar);
     }
 
     void OnConfirmReachMaximumStar(bool result)
@@ -961,7 +961,7 @@ public class StageManager : MonoBehaviour
         // An unplayable next stage sends the player back to the lobby after the message box.
         if (!nextStageData.Playable)
         {
-            GameUtility.OpenMessageBox(ResourceManager.GetString(17), ResourceManager.GetString(44), true, OnConfirmUnplayable);
+            GameUtility.OpenMessageBox(ResourceManager.GetString(ResourceManager.RESOURCE_STRING_VALUE.MESSAGE_BOX_TITLE), ResourceManager.GetString(ResourceManager.RESOURCE_STRING_VALUE.MESSAGE_BOX_CAN_NOT_SUPPORT), true, OnConfirmUnplayable);
             return;
         }
         else
@@ -971,7 +971,7 @@ public class StageManager : MonoBehaviour
             {
                 if (NormalSingleton<UserManager>.Instance.GetLevel() < nextStageData.Requiredlevel)
                 {
-                    GameUtility.OpenMessageBox(ResourceManager.GetString(17), string.Format(ResourceManager.GetString(30), nextStageData.Requiredlevel), true, OnConfirmUnplayable);
+                    GameUtility.OpenMessageBox(ResourceManager.GetString(ResourceManager.RESOURCE_STRING_VALUE.MESSAGE_BOX_TITLE), string.Format(ResourceManager.GetString(ResourceManager.RESOURCE_STRING_VALUE.MESSAGE_USER_LEVEL2), nextStageData.Requiredlevel), true, OnConfirmUnplayable);
                     return;
                 }
             }

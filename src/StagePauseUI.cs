@@ -51,17 +51,17 @@ public class StagePauseUI : MonoBehaviour
 
     public void UpdateData()
     {
-        helpButtonText.text = ResourceManager.GetString(11);
+        helpButtonText.text = ResourceManager.GetString(ResourceManager.RESOURCE_STRING_VALUE.SETTING_HELP_BUTTON_TEXT);
         // The label and icon show the action a press will take, not the current state: with sound
         // on, the off icon is shown.
         if (NormalSingleton<UserManager>.Instance.GetIsSoundOn())
         {
-            soundOnOffButtonText.text = string.Format("{0} {1}", ResourceManager.GetString(13), ResourceManager.GetString(15));
+            soundOnOffButtonText.text = string.Format("{0} {1}", ResourceManager.GetString(ResourceManager.RESOURCE_STRING_VALUE.SETTING_SOUND_ON_OFF_BUTTON_TEXT), ResourceManager.GetString(ResourceManager.RESOURCE_STRING_VALUE.SETTING_SOUND_ON_OFF_ON));
             soundOnOffImage.sprite = Resources.Load<Sprite>("Images/btn_sound_off");
         }
         else
         {
-            soundOnOffButtonText.text = string.Format("{0} {1}", ResourceManager.GetString(13), ResourceManager.GetString(14));
+            soundOnOffButtonText.text = string.Format("{0} {1}", ResourceManager.GetString(ResourceManager.RESOURCE_STRING_VALUE.SETTING_SOUND_ON_OFF_BUTTON_TEXT), ResourceManager.GetString(ResourceManager.RESOURCE_STRING_VALUE.SETTING_SOUND_ON_OFF_OFF));
             soundOnOffImage.sprite = Resources.Load<Sprite>("Images/btn_sound_on");
         }
         restartButtonText.text = ResourceManager.GetString(31);

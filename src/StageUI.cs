@@ -173,7 +173,7 @@ public class StageUI : MonoBehaviour
         bossText.gameObject.SetActive(false);
         // The boss name is shown only after the last puzzle is cleared and the stage type contains
         // "Boss"; the boss is taken to be the last puzzle id.
-        if (NormalSingleton<UserManager>.Instance.IsClearedPuzzle(stageData.Stageid, stageData.Puzzleidarray.Length - 1) && stageData.Stagetype.Contains("Boss"))
+        if (NormalSingleton<UserManager>.Instance.IsClearedPuzzle(stageData.Stageid, stageData.Puzzleidarray.Length - 1) && stageData.Stagetype.Contains(Define.TableData.StageType.Boss))
         {
             bossText.gameObject.SetActive(true);
             PuzzleTableData puzzleData = NormalSingleton<ResourceManager>.Instance.GetPuzzleData(stageData.Puzzleidarray[stageData.Puzzleidarray.Length - 1]);
