@@ -62,13 +62,13 @@ public class BalloonGUI : MonoBehaviour
             if (canvas == null)
                 return;
         }
-        Vector2 cs = canvas.GetComponent<RectTransform>().sizeDelta;
+        Vector2 canvasSize = canvas.GetComponent<RectTransform>().sizeDelta;
 
         // Lifts the anchor above the target by the magnitude of its scale; a scale of (1,1,1)
         // raises it by about 1.73 units.
         Vector3 pos = dungeonCamera.WorldToScreenPoint(target.transform.position + new Vector3(0, 1 * target.transform.localScale.magnitude, 0) + offset);
 
-        Vector2 posOnCanvas = new Vector2(pos.x / Screen.width * cs.x, pos.y / Screen.height * cs.y);
+        Vector2 posOnCanvas = new Vector2(pos.x / Screen.width * canvasSize.x, pos.y / Screen.height * canvasSize.y);
 
         // Converts canvas units to an offset from the centre. On a 1920x1080 canvas, screen point
         // (0,0) becomes (-960,-540).

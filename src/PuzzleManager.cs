@@ -677,14 +677,14 @@ public class PuzzleManager : MonoBehaviour
         rect.v2 += new Vector2(0.75f, -0.75f);
 
         // 직선으로만 드래그 가능 하도록.
-        var temp = dragStartPosition - focusPoint;
-        bool isHorizontal = true;
+        var dragDelta = dragStartPosition - focusPoint;
+        bool isVertical = true;
         // When the finger has moved farther in x than in y, the flag becomes false. Selection then
         // keeps only cubes on the root's row (same y). Otherwise it keeps only cubes in the root's
         // column (same x).
-        if (Mathf.Abs(temp.x) > Mathf.Abs(temp.y))
+        if (Mathf.Abs(dragDelta.x) > Mathf.Abs(dragDelta.y))
         {
-            isHorizontal = false;
+            isVertical = false;
         }
 
         foreach (GameObject g in cubeList)
@@ -702,12 +702,12 @@ public class PuzzleManager : MonoBehaviour
 
                 // Positions are compared exactly. This relies on all cubes being placed on the
                 // same 1.5 grid in Display.
-                if (isHorizontal && dragRootGo.transform.position.x != g.transform.position.x)
+                if (isVertical && dragRootGo.transform.position.x != g.transform.position.x)
                 {
                     continue;
                 }
 
-                if (isHorizontal == false && dragRootGo.transform.position.y != g.transform.position.y)
+                if (isVertical == false && dragRootGo.transform.position.y != g.transform.position.y)
                 {
                     continue;
                 }

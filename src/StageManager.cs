@@ -840,11 +840,11 @@ public class StageManager : MonoBehaviour
                 // Stage stats are written before the clear info. The rewards passed to the clear
                 // UI come from SetStageClearInfo.
                 NormalSingleton<UserManager>.Instance.UpdateStageStat(currentStageId, gainedStars, gainedScore);
-                NormalSingleton<UserManager>.Instance.SetStageClearInfo(currentStageId, currentPuzzleIndex, out gainedExp, out gainedGold);
+                NormalSingleton<UserManager>.Instance.SetStageClearInfo(currentStageId, currentPuzzleIndex, out gainedGold, out gainedExp);
 
                 // showLevelUp is set by an OnLevelUp event that must arrive before this point to
                 // be shown.
-                stageClearUI.SetData(currentStageId, true, gainedStars, gainedExp, gainedGold, gainedScore, showLevelUp);
+                stageClearUI.SetData(currentStageId, true, gainedStars, gainedGold, gainedExp, gainedScore, showLevelUp);
                 StartCoroutine(CoDisplayStageClearUI(true));
             }
         }
