@@ -30,7 +30,7 @@ public class DialogueGUI : MonoBehaviour
     /// </summary>
     public void Open(List<DialogueData> lines, System.Action onEnd)
     {
-        this.lines = lines != null ? lines : new List<DialogueData>();
+        this.lines = lines;
         this.onEnd = onEnd;
         index = 0;
         gameObject.SetActive(true);
@@ -46,8 +46,7 @@ public class DialogueGUI : MonoBehaviour
 
     private void ShowLine()
     {
-        DialogueData line = lines[index];
-        dialogueText.text = line != null ? line.text : string.Empty;
+        dialogueText.text = lines[index].text;
     }
 
     void OnNext()

@@ -16,11 +16,6 @@ public class GameEventManager : NormalSingleton<GameEventManager>
     /// </summary>
     public void AddListener<T>(Action<T> listener) where T : GameEvent
     {
-        if (listener == null)
-        {
-            return;
-        }
-
         List<Delegate> list;
         if (!listeners.TryGetValue(typeof(T), out list))
         {
@@ -36,11 +31,6 @@ public class GameEventManager : NormalSingleton<GameEventManager>
 
     public void RemoveListener<T>(Action<T> listener) where T : GameEvent
     {
-        if (listener == null)
-        {
-            return;
-        }
-
         List<Delegate> list;
         if (listeners.TryGetValue(typeof(T), out list))
         {

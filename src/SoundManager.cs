@@ -97,12 +97,6 @@ public class SoundManager : NormalSingleton<SoundManager>
     /// </summary>
     public void PlayLoopSFX(string path, GameObject parent, bool loop, float volume)
     {
-        if (parent == null)
-        {
-            PlaySFX(path, volume);
-            return;
-        }
-
         AudioClip clip = LoadClip(path);
         if (clip == null)
         {

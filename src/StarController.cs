@@ -15,10 +15,7 @@ public class StarController : MonoBehaviour
     {
         for (int i = 0; i < starList.Count; i++)
         {
-            if (starList[i] != null)
-            {
-                starList[i].SetActive(i < stars);
-            }
+            starList[i].SetActive(i < stars);
         }
     }
 }
